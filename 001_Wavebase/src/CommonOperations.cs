@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Wavebase_Data;
 
 namespace Wavebase
 { 
@@ -1057,7 +1058,7 @@ namespace Wavebase
             }
         } // RemoveTable
 
-        public void CreateTableConfigFile(String server, String databaseName, String tableName, List<TableColumn> tableConfig)
+        public void CreateTableConfigFile(String server, String databaseName, String tableName, List<ColumnConfiguration> tableConfig)
         {
             try
             {
@@ -1067,10 +1068,10 @@ namespace Wavebase
                 String myDirectory = Directory.GetCurrentDirectory();
                 String filename = myDirectory + @"\TableConfiguration\" + server + @"," + databaseName + @"," + tableName + @".config";
 
-                foreach (TableColumn tc in tableConfig)
+                foreach (ColumnConfiguration tc in tableConfig)
                 {
-                    String entry = tc.GetColumnName() + "," + tc.GetColumnType() + "," + tc.GetColumnSize();
-                    if (tc.AllowNulls())
+                    String entry = tc.GetColumnName() + "," + tc.GetColumnDataType() + "," + tc.GetColumnLength();
+                    if (tc.IsAllowNulls())
                     {
                         entry = entry + ",Yes";
                     }
@@ -1088,7 +1089,7 @@ namespace Wavebase
                         entry = entry + ",No";
                     }
 
-                    if (tc.Include())
+                    if (tc.IsActive())
                     {
                         entry = entry + ",Yes";
                     }
@@ -1107,19 +1108,19 @@ namespace Wavebase
 
         } // CreateTableConfigFile
 
-        public List<TableColumn> ReadTableConfigFile(String tableFilename)
+        public List<ColumnConfiguration> ReadTableConfigFile(String tableFilename)
         {
             try
             {
 
                 String[] configData = File.ReadAllLines(tableFilename);
-                List<TableColumn> tableConfig = new List<TableColumn>();
+                List<ColumnConfiguration> tableConfig = new List<ColumnConfiguration>();
 
                 foreach (String line in configData)
                 {
                     String[] columnData = line.Split(new Char[] { ',' });
-                    TableColumn tmp = new TableColumn(columnData[5], columnData[0], columnData[1],
-                        columnData[2], columnData[3], columnData[4]);
+                    ColumnConfiguration tmp = new ColumnConfiguration(columnData[0], columnData[1], columnData[2],
+                        columnData[3].ToLower() == "yes", columnData[4].ToLower() == "yes", columnData[5].ToLower() == "yes");
 
                     tableConfig.Add(tmp);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Devart.Data.Universal;
+using Wavebase_Data;
 
 namespace Wavebase
 {
@@ -461,7 +462,7 @@ namespace Wavebase
         /// PostgreSQL shares the MySQL builder, which quotes with double quotes for it. Oracle
         /// returns false.
         /// </summary>
-        public bool CreateTable(string tableName, System.Collections.Generic.List<TableColumn> tableConfiguration)
+        public bool CreateTable(string tableName, System.Collections.Generic.List<ColumnConfiguration> tableConfiguration)
         {
             bool returnValue = false;
             if (provider == "SQL Server")
@@ -480,27 +481,27 @@ namespace Wavebase
             return returnValue;
         }
 
-        private bool CreateMySQLTable(string tableName, System.Collections.Generic.List<TableColumn> tableConfiguration)
+        private bool CreateMySQLTable(string tableName, System.Collections.Generic.List<ColumnConfiguration> tableConfiguration)
         {
             try
             {
                 string query = "CREATE TABLE " + QuoteIdentifier(tableName) + " (";
 
-                foreach (TableColumn column in tableConfiguration)
+                foreach (ColumnConfiguration column in tableConfiguration)
                 {
                     // Only "Varchar", with this exact casing, gets a size, for example "name"
                     // varchar(50). Type names are lower-cased as given.
-                    if (column.GetColumnType() == "Varchar")
+                    if (column.GetColumnDataType() == "Varchar")
                     {
-                        query += QuoteIdentifier(column.GetColumnName()) + " " + column.GetColumnType().ToLower() + "(" + column.GetColumnSize() + ")";
+                        query += QuoteIdentifier(column.GetColumnName()) + " " + column.GetColumnDataType().ToLower() + "(" + column.GetColumnLength() + ")";
                     }
                     else
                     {
-                        query += QuoteIdentifier(column.GetColumnName()) + " " + column.GetColumnType().ToLower();
+                        query += QuoteIdentifier(column.GetColumnName()) + " " + column.GetColumnDataType().ToLower();
                     }
                     // Every column definition ends with ", " because the PRIMARY KEY constraint
                     // always follows it.
-                    if (!column.AllowNulls())
+                    if (!column.IsAllowNulls())
                     {
                         query += " NOT NULL, ";
                     }
@@ -512,7 +513,7 @@ namespace Wavebase
 
                 // The constraint is named PK_<table>, for example PK_orders.
                 query += "CONSTRAINT " + QuoteIdentifier("PK_" + tableName) + " PRIMARY KEY (";
-                foreach (TableColumn column in tableConfiguration)
+                foreach (ColumnConfiguration column in tableConfiguration)
                 {
                     if (column.IsPrimaryKey())
                     {
@@ -540,7 +541,7 @@ namespace Wavebase
         /// <summary>
         /// The table is always created in the dbo schema.
         /// </summary>
-        private bool CreateSQLServerTable(string tableName, System.Collections.Generic.List<TableColumn> tableConfiguration)
+        private bool CreateSQLServerTable(string tableName, System.Collections.Generic.List<ColumnConfiguration> tableConfiguration)
         {
             try
             {
@@ -548,17 +549,17 @@ namespace Wavebase
 
                 string query = "CREATE TABLE [dbo].[" + tableName + "](";
 
-                foreach (TableColumn column in tableConfiguration)
+                foreach (ColumnConfiguration column in tableConfiguration)
                 {
-                    if (column.GetColumnType() == "Varchar")
+                    if (column.GetColumnDataType() == "Varchar")
                     {
-                        query += "[" + QuoteName(column.GetColumnName()) + "] [" + column.GetColumnType().ToLower() + "] (" + column.GetColumnSize() + ") ";
+                        query += "[" + QuoteName(column.GetColumnName()) + "] [" + column.GetColumnDataType().ToLower() + "] (" + column.GetColumnLength() + ") ";
                     }
                     else
                     {
-                        query += "[" + QuoteName(column.GetColumnName()) + "] [" + column.GetColumnType().ToLower() + "] ";
+                        query += "[" + QuoteName(column.GetColumnName()) + "] [" + column.GetColumnDataType().ToLower() + "] ";
                     }
-                    if (column.AllowNulls())
+                    if (column.IsAllowNulls())
                     {
                         query += "NULL, ";
                     }
@@ -569,7 +570,7 @@ namespace Wavebase
                 }
 
                 query += "CONSTRAINT [PK_" + tableName + "] PRIMARY KEY CLUSTERED (";
-                foreach (TableColumn column in tableConfiguration)
+                foreach (ColumnConfiguration column in tableConfiguration)
                 {
                     if (column.IsPrimaryKey())
                     {

@@ -9,7 +9,7 @@ namespace Wavebase_Data
     /// used by both the data checks and the upload, so entries must line up with field positions in
     /// each data row.
     /// </summary>
-    internal class ColumnConfiguration
+    public class ColumnConfiguration
     {
         private bool allowNulls;
         private bool primaryKey;

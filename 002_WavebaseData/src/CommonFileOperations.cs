@@ -115,7 +115,7 @@ namespace Wavebase_Data
                         // IndexOf is used here instead of LastIndexOf because the encrypted text
                         // may itself contain '='.
                         pwd = currentRow.Substring(currentRow.IndexOf('=') + 1);
-                        pwd = mySecurity.DecryptStringAES(pwd, "AES_SEED_PLACEHOLDER");
+                        pwd = mySecurity.DecryptStringAES(pwd, "YOUR_AES_PASSPHRASE");
                     }
                     else 
                     {

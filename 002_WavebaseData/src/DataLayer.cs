@@ -320,7 +320,7 @@ namespace Wavebase_Data
         private void ReadCOMTRADEFile(string filename, string tableName) 
         {
             string[] fileContents = System.IO.File.ReadAllLines(filename);
-            string fileNameWithoutPath = filename.Substring(filename.LastIndexOf(('\\')) + 1);
+            string fileNameWithoutPath = filename.Substring(filename.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
             //data point header
             string station_name = "";
@@ -443,7 +443,7 @@ namespace Wavebase_Data
             temp.AddRange(data);
 
             // create timestamp from the settings file name, appended to the end of the list
-            string[] timestamp = filename.Substring(filename.LastIndexOf('\\') + 1).Split(',');
+            string[] timestamp = filename.Substring(filename.LastIndexOfAny(new char[] { '\\', '/' }) + 1).Split(',');
 
             if (timestamp[0].Contains('-') && timestamp[1].Contains('_')) //if true write timestamp
             {
@@ -504,7 +504,7 @@ namespace Wavebase_Data
         public bool DataCheck(ref List<string> errorMessages, string filename) 
         {
             //remove path information
-            filename = filename.Substring(filename.LastIndexOf('\\') + 1);
+            filename = filename.Substring(filename.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
 
             //get error time & currently no error
             DateTime dtime = DateTime.Now;

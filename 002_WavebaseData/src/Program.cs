@@ -117,7 +117,7 @@ namespace Wavebase_Data
                 if (fileType == 2)
                 {
                     string archivePath = dataPath + "\\Archive";
-                    string formattedArchivePath = file.Substring(file.LastIndexOf('\\') + 1);
+                    string formattedArchivePath = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                     string newpath = archivePath + "\\" + formattedArchivePath;
 
                     if (File.Exists(newpath))
@@ -159,7 +159,7 @@ namespace Wavebase_Data
                 string newFilename = filenameSection1 + "," + dateTime[0] + "," + dateTime[1] + "." + filenameSection2;
 
                 string path = dataPath + "\\Archive";
-                string formattedPath = newFilename.Substring(newFilename.LastIndexOf('\\') + 1);
+                string formattedPath = newFilename.Substring(newFilename.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                 string newNewPath = path + "\\" + formattedPath;
 
                 if (System.IO.Directory.Exists(path))
@@ -179,7 +179,7 @@ namespace Wavebase_Data
                 if (fileType == 1)
                 {
                     string path = dataPath + "\\Archive";
-                    string formattedPath = file.Substring(file.LastIndexOf('\\') + 1);
+                    string formattedPath = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                     string newpath = path + "\\" + formattedPath;
 
                     if (Directory.Exists(path))
@@ -195,7 +195,7 @@ namespace Wavebase_Data
                 else if (fileType == 2)
                 {
                     string dataP = dataPath + "\\Archive";
-                    string formattedP = file.Substring(file.LastIndexOf('\\') + 1);
+                    string formattedP = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                     string path = dataP + "\\" + formattedP;
 
                     // When an archive copy already exists, the new rows without the header are
@@ -310,7 +310,7 @@ namespace Wavebase_Data
                                 string[] fileList = Directory.GetFiles(fullPath.Substring(0, fullPath.LastIndexOf("\\")));
                                 foreach (string file in fileList)
                                 {
-                                    string jat = file.Substring(file.LastIndexOf("\\") + 1);
+                                    string jat = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                     // Check file to see if it follows the format
                                     if (jat.ToUpper().Contains(filename.ToUpper()))
                                     {
@@ -342,7 +342,7 @@ namespace Wavebase_Data
                                             // Log to the list that there was an error on this
                                             if (errorMessage.Length > 0)
                                             {
-                                                string filenameF = file.Substring(file.LastIndexOf('\\') + 1);
+                                                string filenameF = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                                 string _dateTime_ = (System.DateTime.Now).ToString();
                                                 errorMessage = _dateTime_ + "," + filenameF + "," + errorMessage;
                                                 errorMessages.Add(errorMessage);
@@ -453,7 +453,7 @@ namespace Wavebase_Data
                                         // Log to the list that there was an error on this
                                         if (errorMessage.Length > 0)
                                         {
-                                            string filename = file.Substring(file.LastIndexOf('\\') + 1);
+                                            string filename = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                             string _dateTime_ = (System.DateTime.Now).ToString();
                                             errorMessage = _dateTime_ + "," + filename + "," + errorMessage;
                                             errorMessages.Add(errorMessage);
