@@ -57,11 +57,11 @@ namespace Devart.Data.Universal
         }
 
         /// <summary>
-        /// Opens a new client connection, closing any that this one held before.
+        /// Opens a new client connection, releasing any that this one held before.
         /// </summary>
         public void Open()
         {
-            Close();
+            Dispose();
             string clientString;
             if (fromProperties)
             {

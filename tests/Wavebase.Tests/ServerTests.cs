@@ -28,14 +28,11 @@ namespace Wavebase.Tests
                 Assert.True(data.DoesTableExist("Readings"));
                 Assert.True(data.CreateTable("Readings", Servers.Columns("id,integer,0,No,Yes,Yes", "Volt-A,float,0,Yes,No,Yes", "Name,Varchar,20,Yes,No,Yes")));
                 Assert.False(data.DoesTableExist("Readings"));
-                // The key and NOT NULL that CreateTable wrote hold on the server.
-                Servers.Execute(provider, database, provider == "MySQL"
-                    ? "INSERT INTO Readings (id, Volt_A, Name) VALUES (1, 2.5, 'twenty characters..')"
-                    : "INSERT INTO \"Readings\" (id, \"Volt_A\", \"Name\") VALUES (1, 2.5, 'twenty characters..')");
-                Assert.ThrowsAny<Exception>(() => Servers.Execute(provider, database, provider == "MySQL"
-                    ? "INSERT INTO Readings (id) VALUES (1)" : "INSERT INTO \"Readings\" (id) VALUES (1)"));
-                Assert.ThrowsAny<Exception>(() => Servers.Execute(provider, database, provider == "MySQL"
-                    ? "INSERT INTO Readings (Name) VALUES ('x')" : "INSERT INTO \"Readings\" (\"Name\") VALUES ('x')"));
+                // The key and NOT NULL that CreateTable wrote hold on the server; q is the provider's identifier quote.
+                string q = provider == "MySQL" ? "`" : "\"";
+                Servers.Execute(provider, database, string.Format("INSERT INTO {0}Readings{0} (id, {0}Volt_A{0}, {0}Name{0}) VALUES (1, 2.5, 'twenty characters..')", q));
+                Assert.ThrowsAny<Exception>(() => Servers.Execute(provider, database, string.Format("INSERT INTO {0}Readings{0} (id) VALUES (1)", q)));
+                Assert.ThrowsAny<Exception>(() => Servers.Execute(provider, database, string.Format("INSERT INTO {0}Readings{0} ({0}Name{0}) VALUES ('x')", q)));
 
                 Assert.True(data.RemoveSQLTable("Readings"));
                 Assert.True(data.DoesTableExist("Readings"));
