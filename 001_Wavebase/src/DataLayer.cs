@@ -205,14 +205,14 @@ namespace Wavebase
         }
 
         /// <summary>
-        /// Returns true when the name is absent from the list and false when it is present. The
+        /// Returns true when the name is present in the list and false when it is absent. The
         /// comparison is exact and case-sensitive.
         /// </summary>
         public bool DoesDatabaseExist(string database)
         {
             try
             {
-                if (!GetDatabaseList().Contains(database))
+                if (GetDatabaseList().Contains(database))
                 {
                     return true;
                 }
@@ -248,7 +248,7 @@ namespace Wavebase
         }
 
         /// <summary>
-        /// Returns true even when the connection is closed and nothing was executed.
+        /// Returns false when the connection is closed and nothing was executed.
         /// </summary>
         private bool CreateMySQLDatabase(string database)
         {
@@ -260,8 +260,9 @@ namespace Wavebase
                 {
                     UniCommand cmd = new UniCommand(query, myConn);
                     cmd.ExecuteNonQuery();
+                    return true;
                 }
-                return true;
+                return false;
             }
             catch(Exception ex)
             {
@@ -439,14 +440,14 @@ namespace Wavebase
         }
 
         /// <summary>
-        /// The result follows the same inverted convention as DoesDatabaseExist: true means the
-        /// name was not found.
+        /// The result follows the same convention as DoesDatabaseExist: true means the
+        /// name was found.
         /// </summary>
         public bool DoesTableExist(string tableName)
         {
             try
             {
-                if (!GetTablesList().Contains(tableName))
+                if (GetTablesList().Contains(tableName))
                 {
                     return true;
                 }

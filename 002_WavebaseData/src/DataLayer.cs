@@ -435,8 +435,8 @@ namespace Wavebase_Data
             // remove apostrophes and whitespace
             for (int i = 0; i < data.Length; i++)
             {
-                data[i] = data[i].Trim(new char[] { '\'' });
                 data[i] = data[i].Trim();
+                data[i] = data[i].Trim(new char[] { '\'' });
             }
 
             List<string> temp = new List<string>();
@@ -716,8 +716,7 @@ namespace Wavebase_Data
                 catch (Exception ex) 
                 {
                     allow_upload = false;
-                    // Here the row number is zero-based, unlike the other messages.
-                    err_str = dt + "," + filename + "Exception detected while checking file for errors, row number " + i.ToString() + " will be discarded. Exception message " 
+                    err_str = dt + "," + filename + "Exception detected while checking file for errors, row number " + (i + 1).ToString() + " will be discarded. Exception message " 
                         + ex.Message;
 
                     errorMessages.Add(err_str);
@@ -864,7 +863,7 @@ namespace Wavebase_Data
                     if (this.dataConfig[x].GetColumnDataType().ToLower() == "varchar")
                     {
                         // Text-like values are quoted, with single quotes doubled. An empty value
-                        // becomes '' and not NULL, because the quotes make buff non-empty.
+                        // becomes NULL below.
                         buff = "'" + currentRow[x].Replace("'", "''") + "'";
                     }
                     else if (this.dataConfig[x].GetColumnDataType().ToLower() == "date")
@@ -889,7 +888,7 @@ namespace Wavebase_Data
                     }
 
 
-                    if (buff.Length == 0)
+                    if (currentRow[x].Length == 0)
                     {
                         buff = "NULL";
                     }

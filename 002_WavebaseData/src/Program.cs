@@ -85,9 +85,8 @@ namespace Wavebase_Data
 
         /// <summary>
         /// Creates a new log under Logs in the working directory named like
-        /// "240307,130509,WavebaseData.LOG" and writes the CSV header. The caller then overwrites
-        /// the file with WriteAllLines, so the header does not survive. The Logs folder must
-        /// already exist.
+        /// "240307,130509,WavebaseData.LOG" and writes the CSV header. The caller then appends
+        /// the messages after it. The Logs folder must already exist.
         /// </summary>
         private string CreateErrorLog()
         {
@@ -490,7 +489,7 @@ namespace Wavebase_Data
             if (errorMessages.Count > 0)
             {
                 // A log is written only when there were errors.
-                File.WriteAllLines(CreateErrorLog(), errorMessages);
+                File.AppendAllLines(CreateErrorLog(), errorMessages);
             }
 
         }

@@ -38,14 +38,14 @@ namespace Setup
                 DataLayer myData = new DataLayer();
                 myData.SetProvider(provider);
                 myData.ServerConnect(server, "SQL", user, password, port, "");
-                if (myData.DoesDatabaseExist(database))
+                if (!myData.DoesDatabaseExist(database))
                 {
                     myData.CreateDatabase(database);
                 }
 
                 myData.ServerConnectDB(server, "SQL", user, password, port, database, "");
                 List<ColumnConfiguration> columns = myOperations.ReadTableConfigFile(configFile);
-                if (myData.DoesTableExist(table))
+                if (!myData.DoesTableExist(table))
                 {
                     myData.CreateTable(table, columns);
                 }

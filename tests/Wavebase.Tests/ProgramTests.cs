@@ -21,13 +21,15 @@ namespace Wavebase.Tests
         {
             using (WorkFolder work = new WorkFolder())
             {
-                Servers.NewTable(provider, "d2_readings", "id integer primary key, name varchar(10)");
-                work.Write("data/r1.csv", "id|name", "1|\"a|b\"", "2|plain");
-                Servers.Register(provider, "d2_readings", work.Data, "r1.csv", "pipe", "archive", NameColumns);
+                Servers.NewTable(provider, "d2_readings", "id integer primary key, day date, name varchar(10)");
+                work.Write("data/r1.csv", "id|day|name", "1|2024-03-07|\"a|b\"", "2||plain");
+                Servers.Register(provider, "d2_readings", work.Data, "r1.csv", "pipe", "archive", NameColumns[0], "day,date,0,Yes,No,Yes", NameColumns[1]);
 
                 work.RunWavebaseData();
 
-                Assert.Equal(new[] { "1|\"a|b\"", "2|plain" }, Servers.Rows(provider, Db, "SELECT id, name FROM d2_readings ORDER BY id"));
+                // An empty value of a nullable date is loaded as NULL.
+                Assert.Equal(new[] { "1|2024-03-07|\"a|b\"", "2|NULL|plain" },
+                    Servers.Rows(provider, Db, "SELECT id, COALESCE(CAST(day AS CHAR(10)), 'NULL'), name FROM d2_readings ORDER BY id"));
                 Assert.True(File.Exists(Path.Combine(work.Data, "Archive", "r1.csv")));
                 Assert.Empty(work.Logs());
             }
@@ -60,7 +62,7 @@ namespace Wavebase.Tests
                 foreach (string failure in new[] { "r.csv Duplicate entry detected, the duplicate entry is 1", "r.csv, String is to long in row 3 column 3",
                     "r.csv, Value is not numeric in row 4 column 4", "r.csv, Value is not numeric in row 5 column 1",
                     "r.csv, Time is not in the correct format in row 6 column 5", "r.csv,Entry is null when allow nulls is false in row 7 column 2",
-                    "r.csvException detected while checking file for errors, row number 8 will be discarded" })
+                    "r.csvException detected while checking file for errors, row number 9 will be discarded" })
                 {
                     Assert.Contains(failure, log);
                 }
@@ -88,7 +90,7 @@ namespace Wavebase.Tests
                 Assert.Equal("g1.csv", archived[1]);
                 string log = Assert.Single(work.Logs());
                 Assert.Matches(@"^\d{6},\d{6},WavebaseData\.LOG$", Path.GetFileName(log));
-                Assert.All(File.ReadAllLines(log), line => Assert.Contains(",b1.csv", line));
+                Assert.All(File.ReadAllLines(log).Skip(1), line => Assert.Contains(",b1.csv", line));
                 Assert.DoesNotContain(work.Data, File.ReadAllText(log));
             }
         }
@@ -155,7 +157,7 @@ namespace Wavebase.Tests
             using (WorkFolder work = new WorkFolder())
             {
                 Servers.NewTable("MySQL", "station_details", "station varchar(20) primary key, setting varchar(20), val integer, stamp datetime");
-                work.Write("data/2024-03-07,13_05_09,s1.sql", "INSERT INTO settings (station, setting, val) VALUES ('S1','trip',3);");
+                work.Write("data/2024-03-07,13_05_09,s1.sql", "INSERT INTO settings (station, setting, val) VALUES ('S1', 'trip', 3);");
                 work.Write("data/s2.sql", "INSERT INTO settings (station, setting, val) VALUES ('S2','close',4);");
                 Servers.Register("MySQL", "station_details", work.Data, "*.sql", "comma", "archive",
                     "station,Varchar,20,No,Yes,Yes", "setting,Varchar,20,Yes,No,Yes", "val,integer,0,Yes,No,Yes", "stamp,datetime,0,Yes,No,Yes");
@@ -182,6 +184,7 @@ namespace Wavebase.Tests
 
                 string log = Assert.Single(work.Logs());
                 Assert.Matches(@"^\d{6},\d{6},WavebaseData\.LOG$", Path.GetFileName(log));
+                Assert.Equal("DateTime,Filename,ErrorMessage", File.ReadLines(log).First());
                 Assert.Contains("Exception detected while reading data for server: " + Servers.Host + ", table: d7_table. " +
                     "Exception message: Exception detected while attempting to connect to " + Servers.Host, File.ReadAllText(log));
             }

@@ -19,15 +19,15 @@ namespace Wavebase.Tests
             try
             {
                 Assert.True(data.ServerConnect(Servers.Host, "SQL", Servers.User, Servers.Password, Servers.Port(provider), ""));
-                Assert.True(data.DoesDatabaseExist(database));
+                Assert.False(data.DoesDatabaseExist(database));
                 Assert.True(data.CreateDatabase(database));
                 Assert.Contains(database, data.GetDatabaseList());
-                Assert.False(data.DoesDatabaseExist(database));
+                Assert.True(data.DoesDatabaseExist(database));
 
                 Assert.True(data.ServerConnectDB(Servers.Host, "SQL", Servers.User, Servers.Password, Servers.Port(provider), database, ""));
-                Assert.True(data.DoesTableExist("Readings"));
-                Assert.True(data.CreateTable("Readings", Servers.Columns("id,integer,0,No,Yes,Yes", "Volt-A,float,0,Yes,No,Yes", "Name,Varchar,20,Yes,No,Yes")));
                 Assert.False(data.DoesTableExist("Readings"));
+                Assert.True(data.CreateTable("Readings", Servers.Columns("id,integer,0,No,Yes,Yes", "Volt-A,float,0,Yes,No,Yes", "Name,Varchar,20,Yes,No,Yes")));
+                Assert.True(data.DoesTableExist("Readings"));
                 // The key and NOT NULL that CreateTable wrote hold on the server; q is the provider's identifier quote.
                 string q = provider == "MySQL" ? "`" : "\"";
                 Servers.Execute(provider, database, string.Format("INSERT INTO {0}Readings{0} (id, {0}Volt_A{0}, {0}Name{0}) VALUES (1, 2.5, 'twenty characters..')", q));
@@ -35,8 +35,9 @@ namespace Wavebase.Tests
                 Assert.ThrowsAny<Exception>(() => Servers.Execute(provider, database, string.Format("INSERT INTO {0}Readings{0} ({0}Name{0}) VALUES ('x')", q)));
 
                 Assert.True(data.RemoveSQLTable("Readings"));
-                Assert.True(data.DoesTableExist("Readings"));
+                Assert.False(data.DoesTableExist("Readings"));
                 data.ServerDisconnect();
+                Assert.False(data.CreateDatabase(database + "_x"));
             }
             finally
             {
