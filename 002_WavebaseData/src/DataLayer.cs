@@ -274,15 +274,16 @@ namespace Wavebase_Data
                             }
                             tempDelimiterFlag = false;
                         }
-                        // The last character is appended here, then again by the branch below if
-                        // it is not a delimiter or quote. The value is already added to the row by
-                        // then, so the second append only reaches tempValue, which is reset after
-                        // the line.
+                        // The last character is appended here unless it is the delimiter, so a line
+                        // ending in a delimiter ends with an empty field. It is appended again by the
+                        // branch below if it is not a delimiter or quote. The value is already added
+                        // to the row by then, so the second append only reaches tempValue, which is
+                        // reset after the line.
                         if (j == fileContent[i].Length - 1)//add last character of line
                         {
                             if (!tempDelimiterFlag) 
                             {
-                                tempValue += curChar.ToString();
+                                tempValue += curChar == delimiter ? "" : curChar.ToString();
                                 temp.Add(tempValue.Trim());
                             }
 

@@ -58,10 +58,10 @@ namespace Wavebase.Tests
                 foreach (KeyValuePair<string, char> delimiter in delimiters)
                 {
                     string d = delimiter.Value.ToString();
-                    string file = work.Write("data/r.csv", "a" + d + "b" + d + "c", "1" + d + "\"x" + d + "y\"" + d + "3", " 2 " + d + d + "z");
+                    string file = work.Write("data/r.csv", "a" + d + "b" + d + "c", "1" + d + "\"x" + d + "y\"" + d + "3", " 2 " + d + d + "z", "4" + d + "w" + d);
                     DataLayer data = new DataLayer();
                     data.ReadFile(file, delimiter.Key, "readings");
-                    Assert.Equal(new[] { "1|\"x" + d + "y\"|3", "2||z" }, RowsRead(data).Select(row => string.Join("|", row)));
+                    Assert.Equal(new[] { "1|\"x" + d + "y\"|3", "2||z", "4|w|" }, RowsRead(data).Select(row => string.Join("|", row)));
                 }
             }
         }
