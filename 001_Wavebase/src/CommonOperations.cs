@@ -871,7 +871,7 @@ namespace Wavebase
                                     if (serverData[i].Contains("Table"))
                                     {
                                         string strTemp = serverData[i].Substring(0, serverData[i].LastIndexOf('='));
-                                        char holder = strTemp[strTemp.Length - 1];
+                                        string holder = strTemp.Substring(strTemp.LastIndexOf('e') + 1);
                                         int number;
                                         if (int.TryParse(holder.ToString(), out number))
                                         {
@@ -1010,7 +1010,7 @@ namespace Wavebase
                                     {
                                         String val = line.Substring(line.LastIndexOf('=') + 1);
                                         String strTmp = line.Substring(0, line.LastIndexOf('='));
-                                        char holder = strTmp[strTmp.Length - 1];
+                                        String holder = strTmp.Substring(strTmp.LastIndexOf('e') + 1);
                                         int number;
                                         if (int.TryParse(holder.ToString(), out number))
                                         {

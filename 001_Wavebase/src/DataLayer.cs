@@ -49,7 +49,7 @@ namespace Wavebase
                     if (provider == "SQL Server")
                     {
                         myConn.Provider = "SQL Server";
-                        myConn.DataSource = serverName + "," + portNumber;
+                        myConn.DataSource = serverName + (portNumber.Length > 0 ? "," + portNumber : "");
                         myConn.UserId = username;
                         myConn.Password = password;
                     }
@@ -73,7 +73,7 @@ namespace Wavebase
                 // to, and it overwrites anything the SQL branch set.
                 if (authMethod == "Windows")
                 {
-                    myConn.ConnectionString = "Provider=SQL Server;Data Source=" + serverName + "," + portNumber + ";Integrated security=true";
+                    myConn.ConnectionString = "Provider=SQL Server;Data Source=" + serverName + (portNumber.Length > 0 ? "," + portNumber : "") + ";Integrated security=true";
                 }
 
                 myConn.Open();
@@ -110,7 +110,7 @@ namespace Wavebase
                     if (provider == "SQL Server")
                     {
                         myConn.Provider = "SQL Server";
-                        myConn.DataSource = serverName + "," + portNumber;
+                        myConn.DataSource = serverName + (portNumber.Length > 0 ? "," + portNumber : "");
                         myConn.UserId = username;
                         myConn.Password = password;
                         myConn.Database = database;
@@ -131,7 +131,7 @@ namespace Wavebase
 
                 if (authMethod == "Windows")
                 {
-                    myConn.ConnectionString = "Provider=SQL Server;Data Source=" + serverName + "," + portNumber + ";Integrated security=true;Database=" + database;
+                    myConn.ConnectionString = "Provider=SQL Server;Data Source=" + serverName + (portNumber.Length > 0 ? "," + portNumber : "") + ";Integrated security=true;Database=" + database;
                 }
 
                 myConn.Open();
@@ -172,8 +172,7 @@ namespace Wavebase
                 }
                 else if(provider == "Oracle")
                 {
-                    // The trailing semicolon is sent to the server as part of the statement text.
-                    query = "SELECT USERNAME FROM ALL_USERS ORDER BY USERNAME;";
+                    query = "SELECT USERNAME FROM ALL_USERS ORDER BY USERNAME";
                 }
 
                 System.Collections.Generic.List<string> databaseList = new System.Collections.Generic.List<string>();
@@ -423,13 +422,17 @@ namespace Wavebase
                 if (myConn.State == ConnectionState.Open)
                 {
                     UniDataReader dr = new UniCommand(query, myConn).ExecuteReader();
-                    
-                    while (dr.Read())
+                    try
                     {
-                       tableList.Add(dr[0].ToString());
+                        while (dr.Read())
+                        {
+                           tableList.Add(dr[0].ToString());
+                        }
                     }
-                    
-                    dr.Close();
+                    finally
+                    {
+                        dr.Close();
+                    }
                 }
                 return tableList;
             }
@@ -521,9 +524,10 @@ namespace Wavebase
                         query += QuoteIdentifier(column.GetColumnName()) + ",";
                     }
                 }
-                // Drops the trailing comma after the last key column.
-                query = query.Remove(query.Length - 1, 1);
-                query += "));";
+                // Drops the trailing comma after the last key column, or the constraint when no
+                // column is a key.
+                query = query.EndsWith(",") ? query.Remove(query.Length - 1, 1) + ")" : query.Remove(query.LastIndexOf(", CONSTRAINT"));
+                query += ");";
 
                 if (myConn.State == ConnectionState.Open)
                 {
@@ -579,10 +583,18 @@ namespace Wavebase
                     }
                 }
                 // Each key column ends with ", ". Removing one character at Length-2 drops the
-                // comma and keeps the space, for example "[id] ASC, " becomes "[id] ASC ".
-                query = query.Remove(query.Length - 2, 1);
+                // comma and keeps the space, for example "[id] ASC, " becomes "[id] ASC ". With no
+                // key column the constraint is dropped.
+                if (!query.EndsWith(", "))
+                {
+                    query = query.Remove(query.LastIndexOf(", CONSTRAINT")) + ") ON[PRIMARY]";
+                }
+                else
+                {
+                    query = query.Remove(query.Length - 2, 1);
 
-                query += ")WITH (PAD_INDEX = OFF, STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]) ON[PRIMARY]";
+                    query += ")WITH (PAD_INDEX = OFF, STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]) ON[PRIMARY]";
+                }
 
                 if (myConn.State == ConnectionState.Open)
                 {

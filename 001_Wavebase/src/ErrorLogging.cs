@@ -27,14 +27,13 @@ namespace Wavebase
         }
 
         /// <summary>
-        /// Builds the name yyMMdd,HHmmss,Wavebase.LOG in the working directory from
-        /// DateTime.Now.ToString(). It assumes a date split by '/' in month/day/year order and a
-        /// time split by ':', optionally followed by AM or PM; other culture formats break the
-        /// indexing.
+        /// Builds the name yyMMdd,HHmmss,Wavebase.LOG in the working directory from DateTime.Now
+        /// in the invariant culture, whatever the current culture: a date split by '/' in
+        /// month/day/year order and a time split by ':', optionally followed by AM or PM.
         /// </summary>
         public void CreateErrorLog()
         {
-            string[] dateTime = DateTime.Now.ToString().Split(' ');
+            string[] dateTime = DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(' ');
             string[] date = dateTime[0].Split('/');
             string[] time = dateTime[1].Split(':');
 

@@ -86,8 +86,8 @@ namespace Wavebase_Data
                 }
 
                 // Windows authentication always goes to SqlClient, even if the provider is not SQL
-                // Server. In that case ServerDisconnect would close myConn, which was never
-                // opened.
+                // Server. In that case ServerDisconnect closes the SqlClient connection, as myConn
+                // was never opened.
                 if (authMethod == "Windows")
                 {
                     return SqlServerConnectDB(serverName, authMethod, username, password, portNumber, database);
@@ -134,8 +134,8 @@ namespace Wavebase_Data
             if (authMethod == "SQL")
             {
                 // "server,port" is the SqlClient format for an explicit TCP port. An empty port
-                // leaves a trailing comma.
-                builder.DataSource = (serverName + "," + portNumber);
+                // leaves the server name alone.
+                builder.DataSource = (serverName + (portNumber.Length > 0 ? "," + portNumber : ""));
                 builder.UserID = username;
                 builder.Password = password;
                 builder.InitialCatalog = database;
@@ -143,7 +143,7 @@ namespace Wavebase_Data
             }
             else
             {
-                builder.DataSource = (serverName + "," + portNumber);
+                builder.DataSource = (serverName + (portNumber.Length > 0 ? "," + portNumber : ""));
                 builder.IntegratedSecurity = true;
                 builder.InitialCatalog = database;
             }
@@ -163,6 +163,15 @@ namespace Wavebase_Data
                 return false;
             }
 
+        }
+
+        /// <summary>
+        /// Gets the server.
+        /// </summary>
+        /// <returns></returns>
+        public string GetServer() 
+        {
+            return myServer;
         }
 
         /// <summary>
@@ -444,9 +453,9 @@ namespace Wavebase_Data
             temp.AddRange(data);
 
             // create timestamp from the settings file name, appended to the end of the list
-            string[] timestamp = filename.Substring(filename.LastIndexOfAny(new char[] { '\\', '/' }) + 1).Split(',');
+            string[] timestamp = Path.GetFileNameWithoutExtension(filename.Substring(filename.LastIndexOfAny(new char[] { '\\', '/' }) + 1)).Split(',');
 
-            if (timestamp[0].Contains('-') && timestamp[1].Contains('_')) //if true write timestamp
+            if (timestamp.Length > 1 && timestamp[0].Contains('-') && timestamp[1].Contains('_')) //if true write timestamp
             {
                 string[] year = timestamp[0].Split('-');
                 string[] time = timestamp[1].Split('_');
@@ -724,9 +733,8 @@ namespace Wavebase_Data
                 }
 
                 // The key is recorded even for rows that failed checks, so a later good row with
-                // the same key is reported as a duplicate. With no key columns every key is "",
-                // and only the first row is kept.
-                if (uniqueEntries.Add(primary_key.ToUpper()) == true)
+                // the same key is reported as a duplicate. With no key columns no row is a duplicate.
+                if (!this.dataConfig.Any(column => column.IsPrimaryKey()) || uniqueEntries.Add(primary_key.ToUpper()) == true)
                 { 
                     if(allow_upload == true)
                     {
@@ -784,8 +792,8 @@ namespace Wavebase_Data
                 if(tableName == "CFG_Analog_Report" || tableName == "CFG_Digital_Report") 
                 {
                     
-                    // Station and device come from the last CFG file read. A failed delete is only
-                    // recorded in errorMessage, and the insert still runs.
+                    // Station and device come from the last CFG file read. A failed delete is
+                    // recorded in errorMessage, and nothing is inserted.
                     string deleteStationReferences = "delete from " + tableName + " where Station = :Station and Device = :Device";
 
                     try
@@ -798,6 +806,7 @@ namespace Wavebase_Data
                     catch (Exception ex) 
                     {
                         errorMessage = "Exception detected while deleting data from " + tableName + ", exception message: " + ex.Message;
+                        return false;
                     }
 
                 }
@@ -988,6 +997,7 @@ namespace Wavebase_Data
                         catch (Exception ex)
                         {
                             errorMessage = "Exception detected while deleting data from " + tableName + ", exception message: " + ex.Message;
+                            return false;
                         }
 
                     }
@@ -1117,14 +1127,14 @@ namespace Wavebase_Data
         /// </summary>
         public void ServerDisconnect() 
         {
-            // Uses provider, not the connection that was actually opened. Windows auth with a
-            // provider other than SQL Server leaves myConn null here.
-            if (provider != "SQL Server")
+            // Windows auth with a provider other than SQL Server opens only the SqlClient
+            // connection, and leaves myConn null here.
+            if (provider != "SQL Server" && this.myConn != null)
             {
                 this.myConn.Close();
                 this.myConn.Dispose();
             }
-            else 
+            else if (this.myConnection != null)
             {
                 SqlServerDisconnect();
             }

@@ -14,15 +14,15 @@ namespace Wavebase_Data
         private List<string> errorMessages = new List<string>();
 
         /// <summary>
-        /// Builds a filename-safe timestamp from DateTime.Now.ToString(), so it depends on the
-        /// current culture's format. Index 0 becomes yyMMdd and index 1 HHmmss, e.g. "3/7/2024
-        /// 1:05:09 PM" gives "240307" and "130509".
+        /// Builds a filename-safe timestamp from DateTime.Now in the invariant culture's format,
+        /// whatever the current culture. Index 0 becomes yyMMdd and index 1 HHmmss, e.g.
+        /// "03/07/2024 13:05:09" gives "240307" and "130509".
         /// </summary>
         private string[] GetFilenameDateTime()
         {
             // Splitting on spaces gives three parts for a 12-hour format with an AM/PM marker and
             // two for a 24-hour format; both are handled below.
-            string[] dateList = (System.DateTime.Now).ToString().Split(' ');
+            string[] dateList = (System.DateTime.Now).ToString(System.Globalization.CultureInfo.InvariantCulture).Split(' ');
             string[] date = dateList[0].Split('/');
             string[] time = dateList[1].Split(':');
 
@@ -86,7 +86,7 @@ namespace Wavebase_Data
         /// <summary>
         /// Creates a new log under Logs in the working directory named like
         /// "240307,130509,WavebaseData.LOG" and writes the CSV header. The caller then appends
-        /// the messages after it. The Logs folder must already exist.
+        /// the messages after it. The Logs folder is made if it is missing.
         /// </summary>
         private string CreateErrorLog()
         {
@@ -96,6 +96,7 @@ namespace Wavebase_Data
             string newPath = dataPath + dateTime[0] + "," + dateTime[1] + ",WavebaseData.LOG";
 
             // Write to the file
+            Directory.CreateDirectory(dataPath);
             File.WriteAllText(newPath, "DateTime,Filename,ErrorMessage\r\n");
 
             return newPath;
@@ -275,7 +276,7 @@ namespace Wavebase_Data
                             myData.ServerConnectDB(myTables.GetServerName(i), myTables.GetAuthMethod(i), myTables.GetUsername(i), myTables.GetPassword(i), myTables.GetPortNUmber(i), myTables.GetDatabaseName(i));
                         }
 
-                        if(myTables.GetDatabaseName(i) != myData.GetDatabase())
+                        if(myTables.GetDatabaseName(i) != myData.GetDatabase() || myTables.GetServerName(i) != myData.GetServer())
                         {
                             myData.ServerDisconnect();
                             myData.SetProvider(myTables.GetProvider(i));

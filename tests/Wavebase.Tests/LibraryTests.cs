@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -209,13 +210,23 @@ namespace Wavebase.Tests
                 Assert.Empty(Directory.GetFiles(work.Root, "*,Wavebase.LOG"));
                 Assert.Empty(work.Logs());
 
+                // A day-first locale still names the log yyMMdd.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 ErrorLogging log = new ErrorLogging();
-                log.CreateErrorLog();
+                try
+                {
+                    log.CreateErrorLog();
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 log.AddError("12/14/2026 08:00:00", "connection refused");
                 log.CheckIfErrorFileEmpty();
                 Assert.Empty(Directory.GetFiles(work.Root, "*,Wavebase.LOG"));
                 string moved = Assert.Single(work.Logs());
-                Assert.Matches(@"^\d{6},\d{6},Wavebase\.LOG$", Path.GetFileName(moved));
+                Assert.Matches(@"^" + DateTime.Now.ToString("yyMMdd") + @",\d{6},Wavebase\.LOG$", Path.GetFileName(moved));
                 Assert.Equal(new[] { "DateTime,ErrorType,ErrorMessage", "12/14/2026 08:00:00,connection refused" }, File.ReadAllLines(moved));
             }
         }

@@ -36,6 +36,31 @@ namespace Wavebase.Tests
         }
 
         [Fact]
+        public void TablesOfOneDatabaseNameOnTwoServersLoadIntoEachServer()
+        {
+            using (WorkFolder work = new WorkFolder())
+            {
+                CommonOperations operations = new CommonOperations();
+                string[] hosts = { Servers.Host, Servers.OtherHost }, providers = { "MySQL", "PostgreSQL" };
+                for (int i = 0; i < 2; i++)
+                {
+                    string table = "d2_server" + i;
+                    Servers.NewTable(providers[i], table, "id integer primary key, name varchar(10)");
+                    operations.CreateServerFile(hosts[i], Db, "SQL", Servers.User, Servers.Password, Servers.Port(providers[i]), providers[i]);
+                    operations.AddTable(hosts[i], Db, table, "," + table + ",2," + work.Data + ",,s" + i + ".csv,comma,archive");
+                    operations.CreateTableConfigFile(hosts[i], Db, table, Servers.Columns(NameColumns));
+                    work.Write("data/s" + i + ".csv", "id,name", i + ",n" + i);
+                }
+
+                work.RunWavebaseData();
+
+                Assert.Equal(new[] { "0|n0" }, Servers.Rows("MySQL", Db, "SELECT id, name FROM d2_server0"));
+                Assert.Equal(new[] { "1|n1" }, Servers.Rows("PostgreSQL", Db, "SELECT id, name FROM d2_server1"));
+                Assert.Empty(work.Logs());
+            }
+        }
+
+        [Fact]
         public void UploadsOnlyRowsThatPassTheChecksAndLogsEachFailure()
         {
             using (WorkFolder work = new WorkFolder())
@@ -53,12 +78,18 @@ namespace Wavebase.Tests
                     "9,r,ab,1,10:00:00,not a date,2024-03-09 11:00:00");
                 Servers.Register("MySQL", "d3_checks", work.Data, "r.csv", "comma", "archive", "id,integer,0,No,Yes,Yes", "req,Varchar,5,No,No,Yes",
                     "name,Varchar,4,Yes,No,Yes", "ratio,float,0,Yes,No,Yes", "at,time,0,Yes,No,Yes", "day,date,0,Yes,No,Yes", "stamp,datetime,0,Yes,No,Yes");
+                // A table with no key column takes every row.
+                Servers.NewTable("MySQL", "d3_nokey", "id integer, name varchar(4)");
+                work.Write("data/k.csv", "id,name", "1,a", "1,b");
+                Servers.Register("MySQL", "d3_nokey", work.Data, "k.csv", "comma", "archive", "id,integer,0,No,No,Yes", "name,Varchar,4,Yes,No,Yes");
 
                 work.RunWavebaseData();
 
                 Assert.Equal(new[] { "1|r|ab|1.5|10:00:00|2024-03-07|2024-03-07 13:05:09", "8|r|ab|1|10:00:00|2024-03-09|2024-03-09 11:00:00" },
                     Servers.Rows("MySQL", Db, "SELECT id, req, name, ratio, CAST(at AS CHAR), CAST(day AS CHAR), CAST(stamp AS CHAR) FROM d3_checks ORDER BY id"));
+                Assert.Equal(new[] { "1|a", "1|b" }, Servers.Rows("MySQL", Db, "SELECT id, name FROM d3_nokey ORDER BY name"));
                 string log = File.ReadAllText(Assert.Single(work.Logs()));
+                Assert.DoesNotContain("k.csv", log);
                 foreach (string failure in new[] { "r.csv Duplicate entry detected, the duplicate entry is 1", "r.csv, String is to long in row 3 column 3",
                     "r.csv, Value is not numeric in row 4 column 4", "r.csv, Value is not numeric in row 5 column 1",
                     "r.csv, Time is not in the correct format in row 6 column 5", "r.csv,Entry is null when allow nulls is false in row 7 column 2",
@@ -159,14 +190,17 @@ namespace Wavebase.Tests
                 Servers.NewTable("MySQL", "station_details", "station varchar(20) primary key, setting varchar(20), val integer, stamp datetime");
                 work.Write("data/2024-03-07,13_05_09,s1.sql", "INSERT INTO settings (station, setting, val) VALUES ('S1', 'trip', 3);");
                 work.Write("data/s2.sql", "INSERT INTO settings (station, setting, val) VALUES ('S2','close',4);");
+                work.Write("data/2024-03-08,14_06_10.sql", "INSERT INTO settings (station, setting, val) VALUES ('S3', 'open', 5);");
+                work.Write("data/s-4.sql", "INSERT INTO settings (station, setting, val) VALUES ('S4', 'lock', 6);");
                 Servers.Register("MySQL", "station_details", work.Data, "*.sql", "comma", "archive",
                     "station,Varchar,20,No,Yes,Yes", "setting,Varchar,20,Yes,No,Yes", "val,integer,0,Yes,No,Yes", "stamp,datetime,0,Yes,No,Yes");
 
                 work.RunWavebaseData();
 
-                Assert.Equal(new[] { "S1|trip|3|2024-03-07 13:05:09", "S2|close|4|" + DateTime.Now.ToString("yyyy-MM-dd") },
+                string today = DateTime.Now.ToString("yyyy-MM-dd");
+                Assert.Equal(new[] { "S1|trip|3|2024-03-07 13:05:09", "S2|close|4|" + today, "S3|open|5|2024-03-08 14:06:10", "S4|lock|6|" + today },
                     Servers.Rows("MySQL", Db, "SELECT station, setting, val, CAST(stamp AS CHAR) FROM station_details ORDER BY station")
-                        .Select(row => row.StartsWith("S2") ? row.Substring(0, row.LastIndexOf(' ')) : row));
+                        .Select(row => row.StartsWith("S2") || row.StartsWith("S4") ? row.Substring(0, row.LastIndexOf(' ')) : row));
                 Assert.Empty(work.Logs());
             }
         }
@@ -179,11 +213,13 @@ namespace Wavebase.Tests
                 CommonOperations operations = new CommonOperations();
                 operations.CreateServerFile(Servers.Host, Db, "SQL", Servers.User, Servers.Password, "1", "MySQL");
                 operations.AddTable(Servers.Host, Db, "d7_table", ",d7_table,2," + work.Data + ",,*.csv,comma,archive");
+                // A missing Logs folder is made, and a day-first locale still names the log yyMMdd.
+                Directory.Delete(Path.Combine(work.Root, "Logs"));
 
-                work.RunWavebaseData();
+                work.RunWavebaseData("de_DE.UTF-8");
 
                 string log = Assert.Single(work.Logs());
-                Assert.Matches(@"^\d{6},\d{6},WavebaseData\.LOG$", Path.GetFileName(log));
+                Assert.Matches(@"^" + DateTime.Now.ToString("yyMMdd") + @",\d{6},WavebaseData\.LOG$", Path.GetFileName(log));
                 Assert.Equal("DateTime,Filename,ErrorMessage", File.ReadLines(log).First());
                 Assert.Contains("Exception detected while reading data for server: " + Servers.Host + ", table: d7_table. " +
                     "Exception message: Exception detected while attempting to connect to " + Servers.Host, File.ReadAllText(log));

@@ -52,9 +52,10 @@ namespace Wavebase.Tests
         }
 
         /// <summary>
-        /// Starts WavebaseData as its users do: mono in this folder, with MONO_IOMAP=all.
+        /// Starts WavebaseData as its users do: mono in this folder, with MONO_IOMAP=all, and in
+        /// the given locale when one is named.
         /// </summary>
-        public string RunWavebaseData()
+        public string RunWavebaseData(string locale = null)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WavebaseData.exe");
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + exe + "\"")
@@ -65,6 +66,10 @@ namespace Wavebase.Tests
                 RedirectStandardError = true
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (locale != null)
+            {
+                info.EnvironmentVariables["LC_ALL"] = locale;
+            }
             using (Process process = Process.Start(info))
             {
                 string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
@@ -96,6 +101,14 @@ namespace Wavebase.Tests
         public static string Host
         {
             get { return Setting("WAVEBASE_DB_HOST", "localhost"); }
+        }
+
+        /// <summary>
+        /// Another name of the same machine, for a second server INI.
+        /// </summary>
+        public static string OtherHost
+        {
+            get { return Setting("WAVEBASE_DB_HOST_ALIAS", "127.0.0.1"); }
         }
 
         public static string User
