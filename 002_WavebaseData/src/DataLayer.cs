@@ -521,6 +521,7 @@ namespace Wavebase_Data
             string dt = dtime.ToString();
             string err_str = "";
             bool file_is_good = true;
+            bool has_key = this.dataConfig.Any(column => column.IsPrimaryKey());
 
             for(var i = 0; i < this.initalDataFrame.Count; i++) 
             {
@@ -734,7 +735,7 @@ namespace Wavebase_Data
 
                 // The key is recorded even for rows that failed checks, so a later good row with
                 // the same key is reported as a duplicate. With no key columns no row is a duplicate.
-                if (!this.dataConfig.Any(column => column.IsPrimaryKey()) || uniqueEntries.Add(primary_key.ToUpper()) == true)
+                if (!has_key || uniqueEntries.Add(primary_key.ToUpper()) == true)
                 { 
                     if(allow_upload == true)
                     {
