@@ -614,7 +614,7 @@ namespace Wavebase_Data
                             if (this.initalDataFrame[i][j] != "") 
                             {
 
-                                bool NOT_FormattedCorrectly = false ;
+                                bool alreadySortable = false ;
 
                                 if (this.initalDataFrame[i][j].Contains('-'))
                                 {
@@ -629,12 +629,12 @@ namespace Wavebase_Data
                                     // catch then drops the whole row.
                                     if (this.initalDataFrame[i][j].Split('-')[0].Length == 4)
                                     {
-                                        NOT_FormattedCorrectly = true;
+                                        alreadySortable = true;
                                     }
 
                                 }
 
-                                if (NOT_FormattedCorrectly == false)
+                                if (alreadySortable == false)
                                 {
                                     DateTime myDateTime = DateTime.Parse(this.initalDataFrame[i][j]);
 
@@ -664,7 +664,7 @@ namespace Wavebase_Data
                         {
                             if (this.initalDataFrame[i][j] != "")
                             {
-                                bool NOT_FormattedCorrectly = false;
+                                bool alreadySortable = false;
 
                                 if (this.initalDataFrame[i][j].Contains('-'))
                                 {
@@ -675,12 +675,12 @@ namespace Wavebase_Data
 
                                     if (this.initalDataFrame[i][j].Split('-')[0].Length == 4)
                                     {
-                                        NOT_FormattedCorrectly = true;
+                                        alreadySortable = true;
                                     }
 
                                 }
 
-                                if (NOT_FormattedCorrectly == false)
+                                if (alreadySortable == false)
                                 {
 
 

@@ -273,14 +273,14 @@ namespace Wavebase_Data
                         if(i == 0)
                         {
                             myData.SetProvider(myTables.GetProvider(i));
-                            myData.ServerConnectDB(myTables.GetServerName(i), myTables.GetAuthMethod(i), myTables.GetUsername(i), myTables.GetPassword(i), myTables.GetPortNUmber(i), myTables.GetDatabaseName(i));
+                            myData.ServerConnectDB(myTables.GetServerName(i), myTables.GetAuthMethod(i), myTables.GetUsername(i), myTables.GetPassword(i), myTables.GetPortNumber(i), myTables.GetDatabaseName(i));
                         }
 
                         if(myTables.GetDatabaseName(i) != myData.GetDatabase() || myTables.GetServerName(i) != myData.GetServer())
                         {
                             myData.ServerDisconnect();
                             myData.SetProvider(myTables.GetProvider(i));
-                            myData.ServerConnectDB(myTables.GetServerName(i), myTables.GetAuthMethod(i), myTables.GetUsername(i), myTables.GetPassword(i), myTables.GetPortNUmber(i), myTables.GetDatabaseName(i));
+                            myData.ServerConnectDB(myTables.GetServerName(i), myTables.GetAuthMethod(i), myTables.GetUsername(i), myTables.GetPassword(i), myTables.GetPortNumber(i), myTables.GetDatabaseName(i));
                         }
 
                         string errorMessage = "";
@@ -310,9 +310,9 @@ namespace Wavebase_Data
                                 string[] fileList = Directory.GetFiles(fullPath.Substring(0, fullPath.LastIndexOf("\\")));
                                 foreach (string file in fileList)
                                 {
-                                    string jat = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+                                    string nameOnly = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
                                     // Check file to see if it follows the format
-                                    if (jat.ToUpper().Contains(filename.ToUpper()))
+                                    if (nameOnly.ToUpper().Contains(filename.ToUpper()))
                                     {
                                        // Start uploading process for all found  files
                                         myData.ReadFile(file, myTables.GetDataDelimiter(i), myTables.GetTableName(i));
@@ -343,8 +343,8 @@ namespace Wavebase_Data
                                             if (errorMessage.Length > 0)
                                             {
                                                 string filenameF = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
-                                                string _dateTime_ = (System.DateTime.Now).ToString();
-                                                errorMessage = _dateTime_ + "," + filenameF + "," + errorMessage;
+                                                string dateTime = (System.DateTime.Now).ToString();
+                                                errorMessage = dateTime + "," + filenameF + "," + errorMessage;
                                                 errorMessages.Add(errorMessage);
                                             }
 
@@ -398,8 +398,8 @@ namespace Wavebase_Data
                                         if (errorMessage.Length > 0)
                                         {
                                             string filename = fullPath.Substring(fullPath.LastIndexOf('\\') + 1);
-                                            string _dateTime_ = (System.DateTime.Now).ToString();
-                                            errorMessage = _dateTime_ + "," + filename + "," + errorMessage;
+                                            string dateTime = (System.DateTime.Now).ToString();
+                                            errorMessage = dateTime + "," + filename + "," + errorMessage;
                                             errorMessages.Add(errorMessage);
                                         }
 
@@ -454,8 +454,8 @@ namespace Wavebase_Data
                                         if (errorMessage.Length > 0)
                                         {
                                             string filename = file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
-                                            string _dateTime_ = (System.DateTime.Now).ToString();
-                                            errorMessage = _dateTime_ + "," + filename + "," + errorMessage;
+                                            string dateTime = (System.DateTime.Now).ToString();
+                                            errorMessage = dateTime + "," + filename + "," + errorMessage;
                                             errorMessages.Add(errorMessage);
                                         }
 

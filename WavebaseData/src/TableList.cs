@@ -205,7 +205,7 @@ namespace Wavebase_Data
             return myTables[index].GetPassword();
         }
 
-        public string GetPortNUmber(int index)
+        public string GetPortNumber(int index)
         {
             return myTables[index].GetPortNumber();
         }

@@ -32,7 +32,7 @@ namespace Wavebase.Tests
                 Assert.Equal(1, tables.GetCount());
                 Assert.Equal(new[] { "db.host", "plant", "readings", "/data", "r.csv", "pipe", "SQL", "loader", "s3cret", "3306", "MySQL", "archive" },
                     new[] { tables.GetServerName(0), tables.GetDatabaseName(0), tables.GetTableName(0), tables.GetDataPath(0), tables.GetData(0),
-                        tables.GetDataDelimiter(0), tables.GetAuthMethod(0), tables.GetUsername(0), tables.GetPassword(0), tables.GetPortNUmber(0),
+                        tables.GetDataDelimiter(0), tables.GetAuthMethod(0), tables.GetUsername(0), tables.GetPassword(0), tables.GetPortNumber(0),
                         tables.GetProvider(0), tables.GetArchiveOrDelete(0) });
                 Assert.Equal(1, counts.GetTimesSpecified("/data\\r.csv"));
                 Assert.Equal(0, counts.GetTimesRead("/data\\r.csv"));
