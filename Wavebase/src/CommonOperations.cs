@@ -846,7 +846,7 @@ namespace Wavebase
                                 {
                                     string strTemp = serverData[i].Substring(0, serverData[i].LastIndexOf('='));
                                     int number;
-                                    if (int.TryParse(strTemp.Substring(strTemp.LastIndexOf('e') + 1).ToString(), out number))
+                                    if (int.TryParse(strTemp.Substring(strTemp.LastIndexOf('e') + 1), out number))
                                     {
                                         number++;
                                         String strNum = number.ToString();
@@ -873,7 +873,7 @@ namespace Wavebase
                                         string strTemp = serverData[i].Substring(0, serverData[i].LastIndexOf('='));
                                         string holder = strTemp.Substring(strTemp.LastIndexOf('e') + 1);
                                         int number;
-                                        if (int.TryParse(holder.ToString(), out number))
+                                        if (int.TryParse(holder, out number))
                                         {
                                             number++;
                                             String strNum = number.ToString();
@@ -1012,7 +1012,7 @@ namespace Wavebase
                                         String strTmp = line.Substring(0, line.LastIndexOf('='));
                                         String holder = strTmp.Substring(strTmp.LastIndexOf('e') + 1);
                                         int number;
-                                        if (int.TryParse(holder.ToString(), out number))
+                                        if (int.TryParse(holder, out number))
                                         {
                                             number--;
                                             String strNum = number.ToString();

@@ -1044,8 +1044,7 @@ namespace Wavebase_Data
                     tempColumn.ColumnName = this.dataConfig[x].GetColumnName();
 
                     myTable.Columns.Add(tempColumn);
-                    bool tempStatus = this.dataConfig[x].IsAllowNulls();
-                    tempColumn.AllowDBNull = tempStatus;
+                    tempColumn.AllowDBNull = this.dataConfig[x].IsAllowNulls();
                 }
 
 
