@@ -10,7 +10,7 @@ namespace Wavebase.Tests
     using DataLayer = Wavebase_Data.DataLayer;
 
     /// <summary>
-    /// 002's gathering of tables and reading of data files, without a server.
+    /// WavebaseData's gathering of tables and reading of data files, without a server.
     /// </summary>
     public class DataTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Wavebase.Tests
 {
     /// <summary>
-    /// 001's CommonOperations and ErrorLogging, used in a working folder as a caller does.
+    /// Wavebase's CommonOperations and ErrorLogging, used in a working folder as a caller does.
     /// </summary>
     public class LibraryTests
     {
@@ -178,7 +178,7 @@ namespace Wavebase.Tests
                 Assert.Equal(columns.Select(Describe), back.Select(Describe));
                 Assert.Equal("volt_a", back[0].GetColumnName());
 
-                // 002 checks data against the same file: column 1 holds at most 5 characters.
+                // WavebaseData checks data against the same file: column 1 holds at most 5 characters.
                 string data = work.Write("data/r.csv", "volt-a,id,note", "123456,1,x", "12,2,y");
                 Wavebase_Data.DataLayer reader = new Wavebase_Data.DataLayer();
                 reader.ReadFile(data, "comma", "readings");

@@ -7,7 +7,7 @@ namespace Wavebase.Tests
 {
     /// <summary>
     /// WavebaseData started as a process on a folder that Wavebase set up, loading into the
-    /// servers that .ci/run starts. PostgreSQL folds 002's unquoted names to lower case.
+    /// servers that .ci/run starts. PostgreSQL folds WavebaseData's unquoted names to lower case.
     /// </summary>
     public class ProgramTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Wavebase.Tests
 {
     /// <summary>
-    /// 001's DataLayer against the MariaDB and PostgreSQL servers that .ci/run starts.
+    /// Wavebase's DataLayer against the MariaDB and PostgreSQL servers that .ci/run starts.
     /// </summary>
     public class ServerTests
     {
